@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class CarArea : MonoBehaviour {
+
+	public MoveCar moveCar;
+	public Transform MovePoints;
+
+}
