@@ -1,19 +1,5 @@
 using UnityEngine;
 
-public enum GPHPDState
-{
-    接收到惯性导航测量数据_且只接受到_3颗或以下卫星或者集体载波相位差分定位或基线处理可用于GPS_未使用GPS数据 = 0,
-    接收到惯性导航测量数据_且只接受到_4_颗或者多颗卫星且单点或DGPS定位_组合状态 = 1,
-    接收到惯性导航测量数据_且只接受到_4_颗或者多颗卫星且RTK浮点解_组合状态 = 2,
-    接收到惯性导航测量数据_且只接受到_4_颗或者多颗卫星且RTK固定解_组合状态 = 3,
-    接收到惯性导航测量数据_且只接受到_3颗或以下卫星或者单点或者DGPS定位或无效定位_仅惯导状态 = 4,
-    未收到惯性导航测量数据_且只接受到_4_颗或者多颗卫星且单点或DGPS定位_单GPS状态 = 5,
-    未收到惯性导航测量数据_且只接受到_4_颗或者多颗卫星且RTK浮点解_单GPS状态 = 6,
-    未收到惯性导航测量数据_且只接受到_4_颗或者多颗卫星且RTK固定解_单GPS状态 = 7,
-    未收到惯性导航测量数据_且只接受到_3颗或以下卫星或者单点或者DGPS定位或无效定位_没有有效数据 = 8,
-    完全错误 = 999,
-}
-
 public class GPHPDInfo
 {
     public int gpsWeek=0;              //GPS周
@@ -131,8 +117,8 @@ public class GPHPDInfo
 
     public float distanceTo(GPHPDInfo m_info)
     {
-        if (state == GPHPDState.完全错误 || state == GPHPDState.接收到惯性导航测量数据_且只接受到_3颗或以下卫星或者集体载波相位差分定位或基线处理可用于GPS_未使用GPS数据 ||
-           m_info.state == GPHPDState.完全错误 || m_info.state == GPHPDState.接收到惯性导航测量数据_且只接受到_3颗或以下卫星或者集体载波相位差分定位或基线处理可用于GPS_未使用GPS数据)
+        if (state == GPHPDState.完全错误 || state == GPHPDState.不定位不定向 ||
+           m_info.state == GPHPDState.完全错误 || m_info.state == GPHPDState.不定位不定向)
         {
             return 999999;
         }
