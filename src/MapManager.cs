@@ -127,6 +127,7 @@ public class MapManager : MonoBehaviour
     public void GenerateSchoolModel(string index)
     {
         isFinished = false;
+        loadModelSuccess = true;
         //清理可能存在的
         if (curSchoolModel != null)
         {

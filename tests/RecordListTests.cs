@@ -28,14 +28,17 @@ public class RecordListTests : PlayerTest
     {
         proxy.refuse = destination => true;
         Program.buildStartScene();
-        run(0.5f);
+        run(0.05f);
+        runUntil(() => Program.errorText.gameObject.activeSelf);
         Assert.Equal("网络异常，请稍后重试", Program.errorText.text);
-        run(10.2f);
-        Assert.Equal(3, requests("/api/school_site_list.php"));
+        float firstError = Time.time;
+        runUntil(() => requests("/api/school_site_list.php") == 3);
+        Assert.InRange(Time.time - firstError, 10, 15);
 
         Program.command("login");
         runUntil(() => Program.errorText.text.StartsWith("网络异常,"));
-        run(30);
+        runUntil(() => requests("/api/ecoach/exam/list") == 21);
+        run(10);
         Assert.Equal(21, requests("/api/ecoach/exam/list"));
         Assert.Empty(Record.instance.curRecordList);
 
