@@ -13,6 +13,8 @@ public class RecordListTests : PlayerTest
     {
         start();
         login();
+        runUntil(() => requests("/api/ecoach/exam/list") == 7);
+        run(1);
         Assert.Equal(7, requests("/api/ecoach/exam/list"));
         Assert.All(Record.instance.curRecordList, r => Assert.True(int.Parse(r.endTimeStamp) - int.Parse(r.startTimeStamp) > 3));
 

@@ -50,17 +50,17 @@ namespace UnityEngine.UI
         public Sprite sprite { get; set; }
     }
 
-    /// <summary>Setting a new value calls the onValueChanged listeners, as a drag does.</summary>
-    public class Slider : Component
+    /// <summary>Setting a new value calls the onValueChanged listeners, as a drag or a choice does.</summary>
+    public class ValueControl<T> : Component
     {
-        float current;
-        public UnityEvent<float> onValueChanged { get; } = new UnityEvent<float>();
-        public float value
+        T current;
+        public UnityEvent<T> onValueChanged { get; } = new UnityEvent<T>();
+        public T value
         {
             get => current;
             set
             {
-                if (current != value)
+                if (!EqualityComparer<T>.Default.Equals(current, value))
                 {
                     current = value;
                     onValueChanged.Invoke(value);
@@ -69,21 +69,7 @@ namespace UnityEngine.UI
         }
     }
 
-    public class Dropdown : Component
-    {
-        int current;
-        public UnityEvent<int> onValueChanged { get; } = new UnityEvent<int>();
-        public int value
-        {
-            get => current;
-            set
-            {
-                if (current != value)
-                {
-                    current = value;
-                    onValueChanged.Invoke(value);
-                }
-            }
-        }
-    }
+    public class Slider : ValueControl<float> { }
+
+    public class Dropdown : ValueControl<int> { }
 }
