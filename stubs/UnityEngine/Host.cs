@@ -11,6 +11,7 @@ namespace UnityEngine
         internal static List<GameObject> objects = new List<GameObject>();
         internal static List<GameObject> destroyQueue = new List<GameObject>();
         internal static Dictionary<string, Action> scenes = new Dictionary<string, Action>();
+        internal static int frame;
 
         /// <summary>Set by Application.Quit; the host's loop ends on it.</summary>
         public static bool quit;
@@ -23,6 +24,7 @@ namespace UnityEngine
         /// <summary>One frame: Start where due, Update, the coroutines, then the frame's Destroy calls.</summary>
         public static void runFrame(float deltaTime)
         {
+            frame++;
             Time.deltaTime = deltaTime;
             Time.time += deltaTime;
             var behaviours = objects.Where(o => o.activeInHierarchy).SelectMany(o => o.components).OfType<MonoBehaviour>().ToList();
@@ -42,7 +44,8 @@ namespace UnityEngine
             {
                 foreach (var c in b.coroutines.ToList())
                 {
-                    if (b.coroutines.Contains(c) && !c.step())
+                    // A routine started in this frame has run to its first yield already.
+                    if (b.coroutines.Contains(c) && c.startFrame != frame && !c.step())
                     {
                         b.coroutines.Remove(c);
                     }

@@ -295,6 +295,7 @@ namespace UnityEngine
         readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         object waitingFor;
         float wakeTime;
+        internal readonly int startFrame = Host.frame;
 
         internal Coroutine(IEnumerator routine) => stack.Push(routine);
 
