@@ -156,7 +156,9 @@ public static class Program
         return car;
     }
 
-    static RecordButton row(string index) => recordPanel.uiList.GetComponentsInChildren<RecordButton>()[int.Parse(index)];
+    public static RecordButton[] rows() => recordPanel.uiList.GetComponentsInChildren<RecordButton>();
+
+    static RecordButton row(string index) => rows()[int.Parse(index)];
 
     /// <summary>One thing that the phone app or the user does; a tap plays the click voice, as the scene's buttons do.</summary>
     public static void command(string line)
@@ -229,10 +231,11 @@ public static class Program
         if (recordPanel.gameObject.activeSelf)
         {
             s.AppendLine("[记录列表]");
-            var rows = recordPanel.uiList.GetComponentsInChildren<RecordButton>();
-            for (int i = 0; i < rows.Length; i++)
+            RecordButton[] list = rows();
+            for (int i = 0; i < list.Length; i++)
             {
-                s.AppendLine($"  {i}: {rows[i].startTimeText.text} - {rows[i].endTimeText.text} {rows[i].typeText.text} ({(rows[i].typeText.color == Color.white ? "white" : rows[i].typeText.color == Color.gray ? "gray" : "unlit")})");
+                Color color = list[i].typeText.color;
+                s.AppendLine($"  {i}: {list[i].startTimeText.text} - {list[i].endTimeText.text} {list[i].typeText.text} ({(color == Color.white ? "white" : color == Color.gray ? "gray" : "unlit")})");
             }
         }
         if (loadPanel.gameObject.activeSelf)

@@ -6,8 +6,6 @@ using Xunit;
 
 public class RecordListTests : PlayerTest
 {
-    static RecordButton[] rows() => Program.recordPanel.uiList.GetComponentsInChildren<RecordButton>();
-
     [Fact]
     public void signInThroughAndroidAndIosAsksForSevenPagesAndDropsTheShortRecord()
     {
@@ -56,16 +54,16 @@ public class RecordListTests : PlayerTest
         start();
         login();
         login();
-        Assert.Equal(3, rows().Length);
+        Assert.Equal(3, Program.rows().Length);
         string time(int stamp) => DateTimeOffset.FromUnixTimeSeconds(stamp).ToLocalTime().ToString("MM月dd日 HH:mm:ss");
-        Assert.Equal(time(1731632400), rows()[0].startTimeText.text);
-        Assert.Equal(time(1731632409), rows()[0].endTimeText.text);
-        Assert.Equal(new[] { "考试", "训练", "训练" }, rows().Select(r => r.typeText.text));
+        Assert.Equal(time(1731632400), Program.rows()[0].startTimeText.text);
+        Assert.Equal(time(1731632409), Program.rows()[0].endTimeText.text);
+        Assert.Equal(new[] { "考试", "训练", "训练" }, Program.rows().Select(r => r.typeText.text));
 
         Program.command("hover 1");
-        Assert.All(rows()[1].GetComponentsInChildren<Text>(), t => Assert.Equal(Color.white, t.color));
+        Assert.All(Program.rows()[1].GetComponentsInChildren<Text>(), t => Assert.Equal(Color.white, t.color));
         Program.command("leave 1");
-        Assert.All(rows()[1].GetComponentsInChildren<Text>(), t => Assert.Equal(Color.gray, t.color));
+        Assert.All(Program.rows()[1].GetComponentsInChildren<Text>(), t => Assert.Equal(Color.gray, t.color));
 
         Program.command("esc");
         Assert.False(Program.recordPanel.gameObject.activeSelf);

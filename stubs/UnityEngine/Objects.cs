@@ -135,24 +135,12 @@ namespace UnityEngine
             }
         }
 
-        // Awake (once) and OnEnable, or OnDisable, for every behaviour whose object turns active or inactive in the hierarchy.
+        // For every behaviour whose object turns active or inactive in the hierarchy.
         internal void activate(bool on)
         {
             foreach (var c in components.ToArray())
             {
-                if (c is MonoBehaviour b)
-                {
-                    if (on && !b.awoken)
-                    {
-                        b.awoken = true;
-                        b.call("Awake");
-                    }
-                    if (!on)
-                    {
-                        b.StopAllCoroutines();
-                    }
-                    b.call(on ? "OnEnable" : "OnDisable");
-                }
+                (c as MonoBehaviour)?.activate(on);
             }
             foreach (var child in transform.children.ToArray())
             {
@@ -175,9 +163,7 @@ namespace UnityEngine
             var c = (T)attach((Component)Activator.CreateInstance(typeof(T), true));
             if (c is MonoBehaviour b && activeInHierarchy)
             {
-                b.awoken = true;
-                b.call("Awake");
-                b.call("OnEnable");
+                b.activate(true);
             }
             return c;
         }
@@ -274,6 +260,21 @@ namespace UnityEngine
         }
 
         public void StopAllCoroutines() => coroutines.Clear();
+
+        // Awake (once) and OnEnable, or OnDisable with its coroutines stopped.
+        internal void activate(bool on)
+        {
+            if (on && !awoken)
+            {
+                awoken = true;
+                call("Awake");
+            }
+            if (!on)
+            {
+                StopAllCoroutines();
+            }
+            call(on ? "OnEnable" : "OnDisable");
+        }
 
         internal object call(string method)
         {
