@@ -76,7 +76,10 @@ public class GPHPDInfo
             }
 
             info.state = (GPHPDState)stat;
-            info.currentProject = st[35];
+            if (st.Length > 35)
+            {
+                info.currentProject = st[35];
+            }
 
         }
         catch (System.Exception)

@@ -200,7 +200,7 @@ public class MapManager : MonoBehaviour
         int tryLoadTimes = 0;
         while (true)
         {
-            var request = UnityWebRequest.Get(url);
+            using var request = UnityWebRequest.Get(url);
 
             var op = request.SendWebRequest();
             while (!op.isDone)

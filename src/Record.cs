@@ -134,7 +134,7 @@ public class Record : MonoBehaviour
 
         while (true)
         {
-            UnityWebRequest www = new UnityWebRequest(recordServerUrl, UnityWebRequest.kHttpVerbPOST);
+            using UnityWebRequest www = new UnityWebRequest(recordServerUrl, UnityWebRequest.kHttpVerbPOST);
             www.uploadHandler = new UploadHandlerRaw(postBytes);
             www.downloadHandler = new DownloadHandlerBuffer();
             www.SetRequestHeader("Content-Type", "application/x-www-form-urlencoded");
@@ -200,7 +200,7 @@ public class Record : MonoBehaviour
 
         while (true)
         {
-            UnityWebRequest www = new UnityWebRequest(gpsServerUrl, UnityWebRequest.kHttpVerbPOST);
+            using UnityWebRequest www = new UnityWebRequest(gpsServerUrl, UnityWebRequest.kHttpVerbPOST);
             www.uploadHandler = new UploadHandlerRaw(postBytes);
             www.downloadHandler = new DownloadHandlerBuffer();
             www.SetRequestHeader("Content-Type", "application/x-www-form-urlencoded");
@@ -241,7 +241,7 @@ public class Record : MonoBehaviour
 
                         string wheelAngle = result[13];
 
-                        if (result.Length > 36)
+                        if (result.Length > 35)
                         {
                             projectindex = result[35];
                         }

@@ -24,6 +24,7 @@ public class GPHPDInfoTests
         Assert.Equal(150f, info.eastDistance);
         Assert.Equal("7", info.currentProject);
         Assert.Equal(18f, info.getSpeed(), 3);
+        Assert.Equal(GPHPDState.RTK稳定解定位定向, GPHPDInfo.getInfoFromStr(string.Join(",", fullLine().Take(22))).state);
 
         Assert.Equal(GPHPDState.完全错误, GPHPDInfo.getInfoFromStr("$GPFPD,2100,345600.5").state);
         string[] outOfRange = fullLine();
