@@ -332,7 +332,7 @@ public class Record : MonoBehaviour
         int s = int.Parse(timeStamp);
 
         DateTime time = TimeZone.CurrentTimeZone.ToLocalTime(new DateTime(1970, 1, 1));
-        long lTime = s * 10000000L;
+        long lTime = s * TimeSpan.TicksPerSecond;
         TimeSpan toNow = new TimeSpan(lTime);
         var dateTime =  time.Add(toNow);
 
@@ -358,7 +358,7 @@ public class Record : MonoBehaviour
 
         // 获取某时间的Datertime对象
         DateTime time = TimeZone.CurrentTimeZone.ToLocalTime(new DateTime(1970, 1, 1));
-        long lTime = s * 10000000L;
+        long lTime = s * TimeSpan.TicksPerSecond;
         TimeSpan toNow = new TimeSpan(lTime);
         var dateTime = time.Add(toNow);
 
