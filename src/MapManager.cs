@@ -115,13 +115,9 @@ public class MapManager : MonoBehaviour
 
     string GetFileNameFromURL(string url)
     {
-        string str = string.Empty;
-
         string[] str_list = url.Split('/');
 
-        str = str_list[str_list.Length - 1];
-
-        return str;
+        return str_list[str_list.Length - 1];
     }
 
     public void GenerateSchoolModel(string index)

@@ -42,7 +42,7 @@ public class MoveCar : MonoBehaviour
             setWheelState(true, false, carSpeed);
         }
 
-        prePos = new Vector3(transform.localPosition.x, transform.localPosition.y, transform.localPosition.z);
+        prePos = transform.localPosition;
     }
 
     public void setPlace(Vector3 pos, Quaternion ro, float carSpeed)
