@@ -33,7 +33,7 @@ public class MoveCar : MonoBehaviour
         {
             setWheelState(false, true, carSpeed);
         }
-        else if (StaticFuns.amass(transform.localPosition - prePos, transform.forward) > 0)
+        else if (StaticFuns.dotProduct(transform.localPosition - prePos, transform.forward) > 0)
         {
             setWheelState(true, true, carSpeed);
         }
